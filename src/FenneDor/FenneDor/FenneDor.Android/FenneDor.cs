@@ -77,6 +77,18 @@ namespace FenneDor {
         public const string Place = "Place";
     }
     
+    public enum DataParsingFormat {
+        DataFormatXml,
+        DataFormatCSV,
+        TypeQRPositive = DataFormatXml,
+        TypeQRAdvisory = DataFormatCSV
+    }
+
+    public enum ErrorMessage {
+        Error,
+        Ok
+    }
+
     public class DocumentType {
         private bool _isAdvisory = false;
         public string Result { get; set; }

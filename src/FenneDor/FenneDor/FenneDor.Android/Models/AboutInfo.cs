@@ -1,5 +1,5 @@
 using System;
-using FenneDor.Helpers;
+using FenneDor;
 
 namespace FenneDor.Models
 {
