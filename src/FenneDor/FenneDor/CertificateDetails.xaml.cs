@@ -550,7 +550,7 @@ namespace FenneDor
                 {
                     words += tensMap[number / 10];
                     if ((number % 10) > 0)
-                        words += unitsMap[number % 10];
+                        words += "-" + unitsMap[number % 10];
                 }
             }
             return words;
