@@ -22,9 +22,9 @@ public static class Phone
     // Each visible text of the page in order, with what a tap on it does (null where it does nothing).
     public static IEnumerable<(string Text, Action Tap)> Items(Page page)
     {
-        var toolbar = page.ToolbarItems.Select(item => ("[" + item.Text + "]", (Action)item.Activate));
-        return toolbar.Concat(page is ContentPage content ? Walk(content.Content) : Enumerable.Empty<(string, Action)>())
-            .Where(item => !string.IsNullOrEmpty(item.Item1));
+        var toolbar = page.ToolbarItems.Select(item => (Text: "[" + item.Text + "]", Tap: (Action)item.Activate));
+        return toolbar.Concat(page is ContentPage content ? Walk(content.Content) : Enumerable.Empty<(string Text, Action Tap)>())
+            .Where(item => !string.IsNullOrEmpty(item.Text));
     }
 
     public static bool Tap(Page page, string text)
@@ -34,7 +34,7 @@ public static class Phone
         return tap != null;
     }
 
-    static IEnumerable<(string, Action)> Walk(View view)
+    static IEnumerable<(string Text, Action Tap)> Walk(View view)
     {
         if (view == null || !view.IsVisible)
         {
@@ -68,7 +68,7 @@ public static class Phone
                     cell.BindingContext = row;
                     foreach (var item in Walk(cell.View))
                     {
-                        yield return (item.Item1, () => list.TapItem(row));
+                        yield return (item.Text, () => list.TapItem(row));
                     }
                 }
                 break;

@@ -26,7 +26,7 @@ while ((command = Console.ReadLine()) != null)
     }
     else if (command == "back")
     {
-        navigation.PopAsync();
+        await navigation.PopAsync();
     }
     else if (command.Trim().Length > 0)
     {
