@@ -206,22 +206,18 @@ namespace Xamarin.Forms
 
     public struct Color
     {
-        readonly bool _isSet;
-
         public Color(double r, double g, double b, double a)
         {
             R = r;
             G = g;
             B = b;
             A = a;
-            _isSet = true;
         }
 
         public double R { get; }
         public double G { get; }
         public double B { get; }
         public double A { get; }
-        public bool IsDefault => !_isSet;
 
         // No colour of its own: the platform's.
         public static Color Default => default(Color);

@@ -51,7 +51,6 @@ namespace Xamarin.Forms
 
         public NavigationPage(Page root)
         {
-            Navigation = this;
             root.Navigation = this;
             _stack.Add(root);
         }

@@ -128,10 +128,9 @@ namespace Xamarin.Forms.Xaml
             var type = property.PropertyType;
             if (value is string text && type != typeof(string) && type != typeof(object))
             {
-                var colon = text.IndexOf(':');
-                var named = type.GetProperty(text, BindingFlags.Public | BindingFlags.Static);
                 if (type == typeof(Type))
                 {
+                    var colon = text.IndexOf(':');
                     var ns = colon < 0 ? scope.GetDefaultNamespace() : scope.GetNamespaceOfPrefix(text.Substring(0, colon));
                     value = Resolve(ns + text.Substring(colon + 1));
                 }
@@ -139,7 +138,7 @@ namespace Xamarin.Forms.Xaml
                 {
                     value = Enum.Parse(type, text);
                 }
-                else if (named != null && named.PropertyType == type)
+                else if (type.GetProperty(text, BindingFlags.Public | BindingFlags.Static) is PropertyInfo named && named.PropertyType == type)
                 {
                     value = named.GetValue(null);
                 }
