@@ -16,6 +16,9 @@ public static class Phone
         Device.RuntimePlatform = Device.Android;
         AppSettings.VersionString = typeof(App).Assembly.GetName().Version.ToString();
         AppSettings.AssetPath = Path.Combine(AppContext.BaseDirectory, "Assets");
+        var key = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "development_key.txt"));
+        AppSettings.Base64Modulus = key[0];
+        AppSettings.Base64D = key[1];
         return new App();
     }
 

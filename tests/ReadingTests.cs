@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using System.Reflection;
+using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using FenneDor;
@@ -9,11 +9,16 @@ using Xunit;
 public class ReadingTests
 {
     // A certificate's QR text as the README makes it: pieces of at most 245 bytes, each encrypted
-    // with the public half of the app's key, in base64, joined with '|'.
+    // with the public half of the key that the example's platform sets, in base64, joined with '|'.
     static string Encrypt(string text)
     {
-        var modulus = (string)typeof(MainPage).GetField("base64Modulus", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
+        var modulus = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "development_key.txt"))[0];
         using var rsa = RSA.Create(new RSAParameters { Modulus = Convert.FromBase64String(modulus), Exponent = new byte[] { 1, 0, 1 } });
+        return Encrypt(text, rsa);
+    }
+
+    static string Encrypt(string text, RSA rsa)
+    {
         return string.Join("|", Encoding.UTF8.GetBytes(text).Chunk(245).Select(piece => Convert.ToBase64String(rsa.Encrypt(piece, RSAEncryptionPadding.Pkcs1))));
     }
 
@@ -45,6 +50,20 @@ public class ReadingTests
             "Document Owner's Name", "JUAN DELA CRUZ", "CRS Copy Number", "CRS-77", "Father's Name", "PEDRO DELA CRUZ",
             "Mother's Name", "MARIA SANTOS", "Date of Birth", "01/05/1990", "Place of Birth", "QUEZON CITY, METRO MANILA" }, app.Texts);
         Assert.Empty(app.Alerts);
+    }
+
+    // The app holds no key of its own: it reads with the one that the platform sets.
+    [Fact]
+    public void CertificateIsReadWithThePlatformsKey()
+    {
+        var app = new Running();
+        using var key = RSA.Create(2048);
+        var parameters = key.ExportParameters(true);
+        AppSettings.Base64Modulus = Convert.ToBase64String(parameters.Modulus);
+        AppSettings.Base64D = Convert.ToBase64String(parameters.D);
+        app.Scan(Encrypt(Certificate("BIRTH"), key));
+
+        Assert.Equal("Birth Certificate", app.Texts[1]);
     }
 
     [Fact]

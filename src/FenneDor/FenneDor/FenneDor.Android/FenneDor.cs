@@ -206,8 +206,8 @@ namespace FenneDor {
     }
 
     public partial class MainPage : Xamarin.Forms.ContentPage {
-        const string base64Modulus = "qSL6sgxQV8ycLMd1nGwPMMId9C2U24PyQ5h3SbXdGY+fz2dWqbeIjuurZ2eooY5VeycCLnznD//CGhNZteBE+3Q2yuWrJiniNcD8ysPPf7IgcP1oDDqkQZZfdYZbgvENFICbLEW3dKNxb5eqpUZRhsvR2OMy23gh0e5OOQZb2KILilg7Qxxf8457C1AEhkqXr7ou8Igp8d6i10Eq1LpVckct4AFCUUFsC216znOgws4U0rHw/PiQy4TsNbzhOe6G5dmFNnRDG99OJj7mM617tHPSPCXQ8e33StZ1TyEejyP7NgsQ12z3RQd1Q7BBY52L2KdggB3RLLIjAYMrvt58KQ==";
-        const string base64D = "B13+TrtV1A815cbt3ul/i2OHL7u9Ckc/6hUV7BRjfDGq97sj9ZpIlNYb1hIYMKpNG6NGN21qGKKuqxlY7ODHDG9iVBnnJ69HGsmMUU4wZ3rkKhvFmJPE1BUHVSyMJ6LVi6Uy7R2fyTE115MjBBYxJqaR3kk+LbxYt8bSKi52WXQaQzsClNtQK6PL3FK+tl1sDCFCRC3OOGWdsyOwv75+joJ9idElPGbfa6kUcr5TFVyDFJMtpIz0gmo+vSBwDheI/65yvYEg+W75lWwQby86RtZycDotl370G+faCO7pbAuxdUkKXBTkVz7z3/UwoiNkaYT1P75tZYzOxx5JeL1f8Q==";
+        static string base64Modulus => AppSettings.Base64Modulus;
+        static string base64D => AppSettings.Base64D;
         public MainPage() {
             InitializeComponent();
             ToolbarItems.Add(new ToolbarItem("About", "", () => {
