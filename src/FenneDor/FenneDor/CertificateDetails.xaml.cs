@@ -49,15 +49,13 @@ namespace FenneDor
                         MissingFieldFound = null,
                         CultureInfo = System.Globalization.CultureInfo.InvariantCulture
                     };
-                    config.Delimiter = ";";
-                    QRCsvModel model = new QRCsvModel();
+                    QRCsvModel model;
                     using (var reader = new StringReader(ScannedValue))
                     using (var csv = new CsvReader(reader, config))
                     {
                         csv.Read();
                         model = csv.GetRecord<QRCsvModel>();
                     }
-                    QRDocumentType qrDoc = new QRDocumentType();
                     if (model.Result.Contains("ADVISORY"))
                     {
                         if (model.RequestType.Contains("CENOMAR"))
@@ -115,11 +113,9 @@ namespace FenneDor
                         break;
                 }
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                {
-                    DisplayScannerError();
-                }
+                DisplayScannerError();
             }
             HasUILoaded = true;
             MainStackLayout.IsVisible = true;
@@ -171,11 +167,9 @@ namespace FenneDor
                 TxtTransDate.Text = dt.TranDate;
                 TxtIssueDate.Text = dt.IssDate;
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                {
-                    DisplayScannerError();
-                }
+                DisplayScannerError();
             }
         }
         public string GetDateInFormat(string dateText, string format)
@@ -266,11 +260,9 @@ namespace FenneDor
                 TxtTransDate.Text = dt.TranDate;
                 TxtIssueDate.Text = dt.IssDate;
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                {
-                    DisplayScannerError();
-                }
+                DisplayScannerError();
             }
         }
 
@@ -319,11 +311,9 @@ namespace FenneDor
                 TxtTransDate.Text = dt.TranDate;
                 TxtIssueDate.Text = dt.IssDate;
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                {
-                    DisplayScannerError();
-                }
+                DisplayScannerError();
             }
         }
         public void LoadMatchingRecords(DocumentType docType)
@@ -421,7 +411,7 @@ namespace FenneDor
                         }
                     }
                 }
-                catch (Exception exc)
+                catch (Exception)
                 { }
                 dt.MatchingRecords = lstRecords;
             }
@@ -437,15 +427,13 @@ namespace FenneDor
                     MissingFieldFound = null,
                     CultureInfo = System.Globalization.CultureInfo.InvariantCulture
                 };
-                config.Delimiter = ";";
-                QRCsvModel model = new QRCsvModel();
+                QRCsvModel model;
                 using (var reader = new StringReader(ScannedValue))
                 using (var csv = new CsvReader(reader, config))
                 {
                     csv.Read();
                     model = csv.GetRecord<QRCsvModel>();
                 }
-                QRDocumentType qrDoc = new QRDocumentType();
                 if (model.Result.Contains("ADVISORY"))
                 {
                     dt.IsAdvisory = true;
@@ -565,7 +553,6 @@ namespace FenneDor
                 TxtOwnerName.Text = dt.HusbandsName;
                 TxtEventPlace.Text = dt.EventPlace;
                 TxtCertificateNumber.Text = dt.TransactionNumber;
-                dt.TransactionDate = dt.TransactionDate;
                 if (dt.OriginalTransactionNumber != "")
                 {
                     LblOrigTransactionNo.Text = "Original Transaction Number";
@@ -576,7 +563,6 @@ namespace FenneDor
                 TxtDocOwnerName.Text = dt.DocumentOwnerName;
                 TxtCrs.Text = dt.CrsCopyNumber;
                 TxtOutletCode.Text = dt.OutletCode;
-                dt.IssueDate = dt.IssueDate;
                 LblOwnerName.Text = "Father's Name";
                 LblOwnerSubName.Text = "Mother's Name";
                 LblEventDate.Text = "Date of Birth";
@@ -588,11 +574,9 @@ namespace FenneDor
                 TxtIssueDate.Text = dt.IssDate;
                 LoadMatchingRecords(dt);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                {
-                    DisplayScannerError();
-                }
+                DisplayScannerError();
             }
         }
 
@@ -615,7 +599,6 @@ namespace FenneDor
                 TxtDocOwnerName.Text = dt.DocumentOwnerName;
                 TxtCrs.Text = dt.CrsCopyNumber;
                 TxtOutletCode.Text = dt.OutletCode;
-                dt.IssueDate = dt.IssueDate;
                 LblOwnerName.Text = "Father's Name";
                 LblOwnerSubName.Text = "Mother's Name";
                 LblEventDate.Text = "Date of Birth";
@@ -627,11 +610,9 @@ namespace FenneDor
                 TxtIssueDate.Text = dt.IssDate;
                 LoadMatchingRecords(dt);
             }
-            catch (Exception exc)
+            catch (Exception)
             {
-                {
-                    DisplayScannerError();
-                }
+                DisplayScannerError();
             }
         }
 
@@ -653,11 +634,7 @@ namespace FenneDor
 
         string EventPlace(string plaseDetails)
         {
-            string address = string.Empty;
-            StringBuilder sb = new StringBuilder();
-            
-            address = plaseDetails = plaseDetails.Replace("/", ", ");
-            return address;
+            return plaseDetails.Replace("/", ", ");
         }
     }
 }

@@ -251,7 +251,7 @@ namespace FenneDor {
                             MissingFieldFound = null,
                             CultureInfo = CultureInfo.InvariantCulture
                         };
-                        QRCsvModel csvModel = new QRCsvModel();
+                        QRCsvModel csvModel;
 
                         using (StringReader reader = new StringReader(ScannedValue)) {
                             using (CsvReader csvReader = new CsvReader(reader, csvConfig)) {
@@ -260,7 +260,6 @@ namespace FenneDor {
                             }
                         }
 
-                        QRDocumentType response = new QRDocumentType();
                         var isAdvisory = false;
                         if (csvModel.Result.Contains(CertificateType.Advisory)) {
                             isAdvisory = true;
@@ -311,8 +310,7 @@ namespace FenneDor {
                 Array.Resize(ref decryptedDataFinal, nullAt);
             }
             Array.Reverse(decryptedDataFinal);
-            var actualDataString = Encoding.UTF8.GetString(decryptedDataFinal);
-            return actualDataString;
+            return Encoding.UTF8.GetString(decryptedDataFinal);
         }
 
         //To Make BigInteger
