@@ -109,7 +109,7 @@ namespace FenneDor
                         LoadCenomarData(Certificate);
                         break;
                     case "CENODEATH":
-                        LoadCenodateData(Certificate);
+                        LoadCenodeathData(Certificate);
                         break;
                 }
             }
@@ -338,7 +338,7 @@ namespace FenneDor
                 }
                 ScrollView view = Content as ScrollView;
                 StackLayout stack = view.Content as StackLayout;
-                Label confirmLabel = new Label
+                Label lblMatchingRecordsCount = new Label
                 {
                     Style = (Style)Application.Current.Resources["LabelHeaderStyle"],
                     Text = "Most Likely Matches"
@@ -348,7 +348,7 @@ namespace FenneDor
                     Style = (Style)Application.Current.Resources["LabelValueStyle"],
                     Text = docType.MatchingRecordsCount
                 };
-                stack.Children.Add(confirmLabel);
+                stack.Children.Add(lblMatchingRecordsCount);
                 stack.Children.Add(TxtMatchingRecordsCount);
                 Label lblMatchingRecord = new Label();
                 lblMatchingRecord.Style = (Style)Application.Current.Resources["LabelHeaderStyle"];
@@ -400,14 +400,14 @@ namespace FenneDor
                     {
                         foreach (XElement item in matchingRecords.Descendants("MatchingRecord"))
                         {
-                            MatchingRecord TxtMatchingRecord = new MatchingRecord();
+                            MatchingRecord matchingRecord = new MatchingRecord();
                             var name = item.Attribute("Name").Value;
                             var date = item.Attribute("Date").Value;
                             var place = item.Attribute("Place").Value;
-                            TxtMatchingRecord.Name = name.Trim();
-                            TxtMatchingRecord.Date = date.Trim();
-                            TxtMatchingRecord.Place = place.Trim();
-                            lstRecords.Add(TxtMatchingRecord);
+                            matchingRecord.Name = name.Trim();
+                            matchingRecord.Date = date.Trim();
+                            matchingRecord.Place = place.Trim();
+                            lstRecords.Add(matchingRecord);
                         }
                     }
                 }
@@ -439,7 +439,7 @@ namespace FenneDor
                     dt.IsAdvisory = true;
                     dt.Result = Certificate.Contains("CENOMAR") ? "CENOMAR" : "CENODEATH";
                     dt.TransactionNumber = model.TransactionNumber;
-                    dt.OriginalTransactionNumber = model.OriginalTrasactionNumber;
+                    dt.OriginalTransactionNumber = model.OriginalTransactionNumber;
                     dt.TransactionDate = model.TransactionDate;
                     dt.DocumentOwnerName = model.DocumentOwnerName;
                     dt.CrsCopyNumber = model.CRSCopyNumber;
@@ -580,7 +580,7 @@ namespace FenneDor
             }
         }
 
-        void LoadCenodateData(string certificateType)
+        void LoadCenodeathData(string certificateType)
         {
             try
             {
@@ -632,9 +632,9 @@ namespace FenneDor
             base.OnDisappearing();
         }
 
-        string EventPlace(string plaseDetails)
+        string EventPlace(string placeDetails)
         {
-            return plaseDetails.Replace("/", ", ");
+            return placeDetails.Replace("/", ", ");
         }
     }
 }

@@ -32,7 +32,7 @@ namespace FenneDor {
         public const string PositiveCertificate = "Positive";
         public const string NegativeCertificate = "Negative Certification";
         public const string RecordsSelectedByRSO = "Most Likely Matches";
-        public const string ReordsCountSelectedByRSO = "Most Likely Matches";
+        public const string RecordsCountSelectedByRSO = "Most Likely Matches";
         public const string PositiveCaseValue = "1";
         public const string AdvisoryOnDeaths = "Advisory on Deaths";
         public const string FathersName = "Father's Name";
@@ -178,7 +178,7 @@ namespace FenneDor {
 
     public class QRCsvModel {
         public string TransactionNumber { get; set; }
-        public string OriginalTrasactionNumber { get; set; }
+        public string OriginalTransactionNumber { get; set; }
         public string TransactionDate { get; set; }
         public string IssueDate { get; set; }
         public string DocumentOwnerName { get; set; }
@@ -241,7 +241,7 @@ namespace FenneDor {
                     try {
                         Navigation.PopAsync();
                         ScannedValue = scannerInputValue.Text;
-                        string s = "";
+                        string certificateData = "";
                         CsvHelper.Configuration.Configuration csvConfig = new CsvHelper.Configuration.Configuration() {
                             Delimiter = ";",
                             Encoding = Encoding.UTF8,
@@ -263,17 +263,17 @@ namespace FenneDor {
                         var isAdvisory = false;
                         if (csvModel.Result.Contains(CertificateType.Advisory)) {
                             isAdvisory = true;
-                            s = ScannedValue;
+                            certificateData = ScannedValue;
                         } else {
                             string[] scanResult = ScannedValue.Split('|');
                             foreach (var encryptedItem in scanResult) {
                                 byte[] encryptedData = Convert.FromBase64String(encryptedItem);
-                                s += DecryptUsingRSAAlgorithm(encryptedData);
+                                certificateData += DecryptUsingRSAAlgorithm(encryptedData);
                             }
                         }
 
-                        var scannedValue = s.Trim();
-                        CertificateDetails certificateDetails = new CertificateDetails { ScannedValue = s, DataFormat = (isAdvisory ? DataParsingFormat.TypeQRAdvisory : DataParsingFormat.TypeQRPositive) };
+                        var scannedValue = certificateData.Trim();
+                        CertificateDetails certificateDetails = new CertificateDetails { ScannedValue = certificateData, DataFormat = (isAdvisory ? DataParsingFormat.TypeQRAdvisory : DataParsingFormat.TypeQRPositive) };
                         if (!isAdvisory) {
                             if (!scannedValue.StartsWith("<") && !scannedValue.EndsWith(">")) {
                                 DisplayAlert(ErrorMessage.Error.ToString(), "The QR code cannot be decrypted", ErrorMessage.Ok.ToString());
