@@ -154,7 +154,7 @@ namespace FenneDor
                 LblEventPlace.Text = "Place of Birth";
                 LblDocOwnerName.Text = "Document Owner's Name";
                 TxtCertificateName.Text = result;
-                if (result.Contains("1"))
+                if (result.Contains(CertificateType.PositiveCaseValue))
                 {
                     TxtCertificateName.Text = "Birth Certificate";
                 }
@@ -240,7 +240,7 @@ namespace FenneDor
                 TxtOutletCode.Text = xmldata.Descendants("TransactionData").Single().Attribute("OutletCode").Value;
                 dt.IssueDate = xmldata.Descendants("TransactionData").Single().Attribute("IssueDate").Value;
                 string result = xmldata.Descendants("TransactionData").Single().Attribute("Result").Value;
-                if (result.Contains("1"))
+                if (result.Contains(CertificateType.PositiveCaseValue))
                 {
                     TxtCertificateName.Text = "Marriage Certificate";
                 }
@@ -295,7 +295,7 @@ namespace FenneDor
                 string result = xmldata.Descendants("TransactionData").Single().Attribute("Result").Value;
                 LblOwnerName.Text = "Father's Name";
                 LblOwnerSubName.Text = "Mother's Name";
-                if (result.Contains("1"))
+                if (result.Contains(CertificateType.PositiveCaseValue))
                 {
                     TxtCertificateName.Text = "Death Certificate";
                 }
